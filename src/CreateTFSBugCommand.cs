@@ -8,7 +8,6 @@ namespace ServiceManager.TFSIntegration
     using System.Windows.Controls;
     using Microsoft.EnterpriseManagement.Common;
     using Microsoft.EnterpriseManagement.ConsoleFramework;
-    using Microsoft.EnterpriseManagement.UI.DataModel;
     using Microsoft.EnterpriseManagement.UI.SdkDataAccess;
     using System.ServiceManager.Facade;
     using System.ServiceManager.Facade.EnterpriseManagementObjects;
@@ -17,7 +16,6 @@ namespace ServiceManager.TFSIntegration
     using System.Diagnostics;
     using System.IO;
     using Microsoft.TeamFoundation.Client;
-    using Microsoft.EnterpriseManagement.ConsoleFramework.Template.Rule;
     using System.Windows.Media.Imaging;
     using ServiceManager.TFSIntegration.Properties;
     using System.Windows.Forms.Integration;

@@ -3,7 +3,6 @@ namespace ServiceManager.TFSIntegration
     using System;
     using System.Linq;
     using System.Web;
-    using Microsoft.EnterpriseManagement.UI.Foundation;
     using Microsoft.EnterpriseManagement.UI.WpfWizardFramework;
     using Microsoft.EnterpriseManagement.Common;
     using Microsoft.EnterpriseManagement.Configuration;
