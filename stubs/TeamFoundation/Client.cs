@@ -50,7 +50,7 @@ namespace Microsoft.TeamFoundation.Client
         /// </summary>
         public CatalogNode CatalogNode
         {
-            get { return new CatalogNode(null, Collections.Select(c => new CatalogNode(new CatalogResource(c), null))); }
+            get { return new CatalogNode(null, Collections.Select(c => new CatalogNode(new CatalogResource(c), new CatalogNode[0]))); }
         }
 
         public void Connect(ConnectOptions connectOptions)
@@ -60,7 +60,7 @@ namespace Microsoft.TeamFoundation.Client
 
         public void EnsureAuthenticated()
         {
-            if (Collections == null)
+            if (!Hosted.ContainsKey(Uri))
             {
                 throw new WebException("Unable to connect to the remote server " + Uri);
             }
@@ -71,13 +71,15 @@ namespace Microsoft.TeamFoundation.Client
             return (T)(object)new LocationService();
         }
 
+        /// <summary>
+        /// The hosted server's collections, once the server is reached.
+        /// </summary>
         private TfsTeamProjectCollection[] Collections
         {
             get
             {
-                TfsTeamProjectCollection[] collections;
-                Hosted.TryGetValue(Uri, out collections);
-                return collections;
+                EnsureAuthenticated();
+                return Hosted[Uri];
             }
         }
 
@@ -164,7 +166,7 @@ namespace Microsoft.TeamFoundation.Framework.Client
         internal CatalogNode(CatalogResource resource, IEnumerable<CatalogNode> children)
         {
             Resource = resource;
-            this.children = children == null ? new List<CatalogNode>() : children.ToList();
+            this.children = children.ToList();
         }
 
         public CatalogResource Resource { get; private set; }
