@@ -198,13 +198,18 @@ namespace ServiceManager.TFSIntegration
 
         /// <summary>
         /// Adds a text listener that writes to SCSMTFSIntegration.log in the user's roaming
-        /// application data folder.
+        /// application data folder, once: later runs write through the same listener.
         /// </summary>
         private static void ConfigureTraceListener()
         {
             var file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SCSMTFSIntegration.log");
 
-            var listener = new TextWriterTraceListener(file);
+            if (Trace.Listeners[file] != null)
+            {
+                return;
+            }
+
+            var listener = new TextWriterTraceListener(file, file);
             Trace.Listeners.Add(listener);
         }
     }

@@ -119,7 +119,7 @@ namespace ServiceManager.TFSIntegration
             int frequency;
             // A frequency that does not parse as an integer leaves SyncFrequency at 0, which the
             // page treats as no synchronization.
-            if (int.TryParse(emo[adminSettingsClass, "SyncFrequency"].Value.ToString(), out frequency))
+            if (int.TryParse(emo[adminSettingsClass, "SyncFrequency"].ToString(), out frequency))
             {
                 SyncFrequency = frequency;
             }

@@ -37,13 +37,13 @@ namespace ServiceManager.TFSIntegration
         {
             try
             {
-                // Replaces the shared server that GetProject and GetWorkItemStore later use, so
-                // the last URL checked here is the one they use.
-                tfsServer = TfsConfigurationServerFactory.GetConfigurationServer(new Uri(url), new UICredentialsProvider());
-                tfsServer.Connect(Microsoft.TeamFoundation.Framework.Common.ConnectOptions.None);
-                tfsServer.EnsureAuthenticated();
+                // A server of its own, so the shared one that GetProject and GetWorkItemStore use
+                // stays on the saved URL.
+                var server = TfsConfigurationServerFactory.GetConfigurationServer(new Uri(url), new UICredentialsProvider());
+                server.Connect(Microsoft.TeamFoundation.Framework.Common.ConnectOptions.None);
+                server.EnsureAuthenticated();
 
-                MessageBox.Show("Successsfully connected to " + url, "Connect to Team Foundation Server", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show("Successsfully connected to " + url, "Connect to Team Foundation Server", MessageBoxButtons.OK, MessageBoxIcon.Information);
 
             }
             catch (Exception ex)
@@ -86,7 +86,7 @@ namespace ServiceManager.TFSIntegration
         {
             // Reads the catalog again instead of the cache, so a collection or project removed
             // since BuildCollections gives InvalidOperationException. Needs tfsServer from
-            // BuildCollections or CanConnect.
+            // BuildCollections.
             CatalogNode catalogNode = tfsServer.CatalogNode;
 
             ReadOnlyCollection<CatalogNode> tpcNodes = catalogNode.QueryChildren(

@@ -36,7 +36,7 @@ namespace ServiceManager.TFSIntegration
             int frequency;
             // An unparsable frequency leaves SyncFrequency at 0, the same value the admin page
             // uses for no synchronization.
-            if (int.TryParse(emo[adminSettingsClass, "SyncFrequency"].Value.ToString(), out frequency))
+            if (int.TryParse(emo[adminSettingsClass, "SyncFrequency"].ToString(), out frequency))
             {
                 settings.SyncFrequency = frequency;
             }

@@ -1,5 +1,7 @@
 namespace ServiceManager.TFSIntegration.Tests
 {
+    using System;
+    using System.Collections.Generic;
     using System.Windows.Forms;
     using Xunit;
 
@@ -10,6 +12,18 @@ namespace ServiceManager.TFSIntegration.Tests
         {
             Assert.False(CanConnectClosingItsMessage("http://localhost:8081/tfs"));
             Assert.True(CanConnectClosingItsMessage(Host.TfsUrl));
+        }
+
+        [Fact]
+        public void AFailedTestConnectionLeavesBugsFiledOnTheSavedServer()
+        {
+            Host.StoreSettings(Host.TfsUrl, "30");
+            var bugData = new TFSBugData("1", "Title", "Description");
+            bugData.CollectionValue = new KeyValuePair<Guid, string>(Host.One.InstanceId, "One");
+            bugData.ProjectValue = new KeyValuePair<int, string>(3, "Api");
+
+            Assert.False(CanConnectClosingItsMessage("http://localhost:8081/tfs"));
+            Assert.Equal("Title", Host.Store(Host.One).GetWorkItem(TFSService.CreateBug(bugData)).Fields["Title"].Value);
         }
 
         private static bool CanConnectClosingItsMessage(string url)
