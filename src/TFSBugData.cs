@@ -141,7 +141,7 @@ namespace ServiceManager.TFSIntegration
                 throw new InvalidOperationException("The admin settings have not be configured");
             }
 
-            TFSService.Inititalize(settings.TFSUrl);
+            TFSService.Initialize(settings.TFSUrl);
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -21,7 +21,7 @@ namespace ServiceManager.TFSIntegration
         private static TfsConfigurationServer tfsServer = null;
         private static bool init = false;
 
-        public static void Inititalize(string tfsURL)
+        public static void Initialize(string tfsURL)
         {
             TFSUrl = tfsURL;
 
@@ -79,7 +79,7 @@ namespace ServiceManager.TFSIntegration
                 projectsbyCollection.Add(tpcNode.Resource.Identifier, projects);
             }
             // Set only after every collection has loaded. If one throws, init stays false and the
-            // next Inititalize clears the partial cache and retries.
+            // next Initialize clears the partial cache and retries.
             init = true;
         }
         private static Project GetProject(Guid collectionId, int projectId)
