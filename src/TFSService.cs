@@ -94,14 +94,14 @@ namespace ServiceManager.TFSIntegration
                                 false,
                                 CatalogQueryOptions.None);
 
-            CatalogNode tpcNode = tpcNodes.ToList().Find(T => T.Resource.Identifier == collectionId);
+            CatalogNode tpcNode = tpcNodes.ToList().Find(node => node.Resource.Identifier == collectionId);
             if (tpcNode == null)
             {
                 throw new InvalidOperationException("Could not retrieve project collection");
             }
 
             var wiStore = GetWorkItemStore(tpcNode);
-            var project = wiStore.Projects.Cast<Project>().ToList().Find(T => T.Id == projectId);
+            var project = wiStore.Projects.Cast<Project>().ToList().Find(p => p.Id == projectId);
             if (project == null)
             {
                 throw new InvalidOperationException("Could not retrieve project");
