@@ -209,8 +209,7 @@ namespace ServiceManager.TFSIntegration
                 return;
             }
 
-            var listener = new TextWriterTraceListener(file, file);
-            Trace.Listeners.Add(listener);
+            Trace.Listeners.Add(new TextWriterTraceListener(file, file));
         }
     }
 }

@@ -99,9 +99,7 @@ namespace ServiceManager.TFSIntegration
         private static ManagementPackClass GetAdminSettingClass()
         {
             var managementPack = SCSMServer.GetManagementPack(new Guid(managementPackID));
-            var adminSettingsClass = managementPack.GetClass(className);
-
-            return adminSettingsClass;
+            return managementPack.GetClass(className);
         }
 
 

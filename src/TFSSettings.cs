@@ -54,9 +54,7 @@ namespace ServiceManager.TFSIntegration
         private static ManagementPackClass GetAdminSettingClass()
         {
             var managementPack = SCSMServer.GetManagementPack(new Guid(ManagementPackID));
-            var adminSettingsClass = managementPack.GetClass(ClassName);
-
-            return adminSettingsClass;
+            return managementPack.GetClass(ClassName);
         }
     }
 }
