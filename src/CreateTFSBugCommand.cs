@@ -91,7 +91,7 @@ namespace ServiceManager.TFSIntegration
             Trace.TraceInformation("Retrieved incident {0}", incidentId);
 
             var incidentStatus = incident.Status;
-            var incidentManagementPack = SCSMServer.GetManagementPack(new Guid("dd26c521-7c2d-58c0-0980-dac2dacb0900"));
+            var incidentManagementPack = SCSMServer.GetManagementPack(new Guid(System_WorkItem_Incident.IncidentManagementPackID));
             var activeEnum = incidentManagementPack.GetEnumeration("IncidentStatusEnum.Active");
 
             // Only incidents in the Active status from the incident management pack can produce a

@@ -9,7 +9,7 @@ namespace System.ServiceManager.Facade.EnterpriseManagementObjects
     /// </summary>
     public class System_WorkItem_Incident
     {
-        private const string IncidentManagementPackID = "dd26c521-7c2d-58c0-0980-dac2dacb0900";
+        internal const string IncidentManagementPackID = "dd26c521-7c2d-58c0-0980-dac2dacb0900";
         private const string IntegrationManagementPackID = "F30960D3-7C16-A0BE-DFB6-6DD8117ACE9D";
 
         private readonly EnterpriseManagementObject emo;
